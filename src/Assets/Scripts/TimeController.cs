@@ -1,0 +1,203 @@
+using System;
+using System.Threading;
+using System.Net;
+using System.Net.Sockets;
+using UnityEngine;
+
+public class TimeManager : MonoBehaviour
+{
+    public static TimeManager instance;
+
+    private DateTime clock = DateTime.MinValue;
+    private float secondSinceOpen;
+
+    public delegate void OnTimeSet(DateTime time);
+    public static event OnTimeSet onTimeSet;
+
+    bool isStarted = false;
+    bool noConnection;
+
+    Thread connectionThread;
+    Thread receiveThread;
+    private UdpClient client;
+    private Action<DateTime> timeAction;
+
+    private void Awake()
+    {
+        instance = this;
+        noConnection = true;
+        GetTimeFromNTP();
+    }
+
+    private void Start()
+    {
+        isStarted = true;
+    }
+
+    void Update()
+    {
+        secondSinceOpen += Time.deltaTime;
+    }
+
+    public void GetServerDate(Action<DateTime> callback)
+    {
+        if (noConnection)
+        {
+            if (callback != null)
+            {
+                callback.Invoke(DateTime.MinValue);
+            }
+            return;
+        }
+        // if we have already time from ntp send server time
+        if (clock != DateTime.MinValue)
+        {
+            DateTime serverTime = clock.AddSeconds(secondSinceOpen);
+            if (callback != null)
+            {
+                callback.Invoke(serverTime);
+            }
+        }
+        else
+        { // get time from server and then send it
+            timeAction = (DateTime dt) =>
+            {
+                noConnection = false;
+                UnityMainThreadDispatcher.Instance().Enqueue(() =>
+                {
+                    if (callback != null)
+                    {
+                        callback.Invoke(dt);
+                    }
+                });
+            };
+            StartConnection();
+        }
+    }
+
+    void OnApplicationPause(bool pauseStatus)
+    {
+        if (!isStarted)
+            return;
+        // if game is return alive
+        // then get time again from server
+        if (!pauseStatus)
+        {
+            GetTimeFromNTP();
+        }
+    }
+
+    private void GetTimeFromNTP()
+    {
+
+        timeAction = (DateTime dt) =>
+        {
+            noConnection = false;
+            UnityMainThreadDispatcher.Instance().Enqueue(() =>
+            {
+                secondSinceOpen = 0f;
+                clock = dt;
+                if (onTimeSet != null)
+                {
+                    onTimeSet(dt);
+                }
+            });
+        };
+        StartConnection();
+    }
+
+    public void StartConnection()
+    {
+        /* create socket */
+        client = new UdpClient();
+        connectionThread = new Thread(new ThreadStart(Connect));
+        connectionThread.IsBackground = true;
+        connectionThread.Start();
+    }
+
+    void Connect()
+    {
+        try
+        {
+            System.Net.IPAddress[] addresses = Dns.GetHostEntry("time.google.com").AddressList;
+            IPEndPoint ep = new IPEndPoint(addresses[0], 123);
+
+            /* connect socket to server */
+            client.Connect(ep);
+
+            receiveThread = new Thread(new ThreadStart(ReceiveData));
+            receiveThread.IsBackground = true;
+            receiveThread.Start();
+
+            byte[] NTPData = new byte[48];
+
+            //LI, Version, Mode
+            NTPData[0] = 0x1B;
+
+            /* send 48 bytes to the server */
+            client.Send(NTPData, 48);
+        }
+        catch (Exception err)
+        {
+            Debug.Log("error: " + err);
+        }
+    }
+
+    void ReceiveData()
+    {
+        while (true)
+        {
+            try
+            {
+                IPEndPoint endPoint = new IPEndPoint(IPAddress.Any, 0);
+                byte[] buffer = client.Receive(ref endPoint);
+
+                ulong intPart = (ulong)BitConverter.ToUInt32(buffer, 40);
+                ulong fractPart = (ulong)BitConverter.ToUInt32(buffer, 44);
+
+                intPart = SwapEndianness(intPart);
+                fractPart = SwapEndianness(fractPart);
+
+                var milliseconds = (intPart * 1000) + ((fractPart * 1000) / 0x100000000L);
+                /* create date from miliseconds */
+                var networkDateTime = (new DateTime(1900, 1, 1, 0, 0, 0, DateTimeKind.Utc)).AddMilliseconds((long)milliseconds);
+
+                if (networkDateTime.Year != 1900)
+                {
+                    if (timeAction != null)
+                    {
+                        timeAction(networkDateTime);
+                    }
+                    /* abort threads and close socket */
+                    if (client != null)
+                    {
+                        client.Close();
+                    }
+                    connectionThread.Abort();
+                    receiveThread.Abort();
+                    break;
+                }
+                else
+                {
+                    if (timeAction != null)
+                    {
+                        timeAction(DateTime.MinValue);
+                    }
+                }
+
+            }
+            catch (Exception err)
+            {
+                Debug.Log(err.ToString());
+            }
+        }
+    }
+
+    static uint SwapEndianness(ulong x)
+    {
+        return (uint)(((x & 0x000000ff) << 24) +
+                       ((x & 0x0000ff00) << 8) +
+                       ((x & 0x00ff0000) >> 8) +
+                       ((x & 0xff000000) >> 24));
+    }
+}
