@@ -369,3 +369,8 @@ public class GameManager : MonoBehaviour
         }
     }
 }
+
+public enum GameState
+{
+    MainMenu, InGame, GameOver
+}

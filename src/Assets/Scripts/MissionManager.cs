@@ -41,3 +41,8 @@ public class Mission
     public MissionType type;
     public int value;
 }
+
+public enum MissionType
+{
+    KillCount, RPM, LifeTime, SpinCount
+}

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using DG.Tweening;
 
 public enum UnlockType{
 	freePack=0,
@@ -12,6 +11,28 @@ public enum UnlockType{
 	youtubeLike,
 	defaultOpen,
 	empty
+}
+
+// one skin in every N packs: 100 / N percent
+public enum RarenessPersentage{
+	percent100=1,
+	percent50=2,
+	percent33=3,
+	percent25=4,
+	percent20=5,
+	percent16=6,
+	percent14=7,
+	percent12=8,
+	percent11=9,
+	percent10=10,
+	percent8=12,
+	percent7=14,
+	percent6=16,
+	percent5=20,
+	percent4=25,
+	percent3=33,
+	percent2=50,
+	percent1=98
 }
 
 [Serializable]

@@ -17,6 +17,7 @@ public class SkinManager : MonoBehaviour {
 	}
 
     void Start() {
+		selectedSkinIdex = Items.selectedSkinIndex;
 		skinImage.sprite = skins[Items.selectedSkinIndex];
         skinShadowImage.sprite = skins[Items.selectedSkinIndex];
     }

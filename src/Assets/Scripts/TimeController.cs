@@ -7,6 +7,7 @@ using UnityEngine;
 public class TimeManager : MonoBehaviour
 {
     public static TimeManager instance;
+    public string timeServer = "time.google.com";
 
     private DateTime clock = DateTime.MinValue;
     private float secondSinceOpen;
@@ -119,7 +120,7 @@ public class TimeManager : MonoBehaviour
     {
         try
         {
-            System.Net.IPAddress[] addresses = Dns.GetHostEntry("time.google.com").AddressList;
+            System.Net.IPAddress[] addresses = Dns.GetHostEntry(timeServer).AddressList;
             IPEndPoint ep = new IPEndPoint(addresses[0], 123);
 
             /* connect socket to server */

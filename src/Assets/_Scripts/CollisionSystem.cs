@@ -34,7 +34,7 @@ public class CollisionSystem : MonoBehaviour
 
 			gameobj.Transform = eatableGo.transform;
 
-			gameobj.objType = GameObjType.staticObj;
+			gameobj.objType = GameObjType.staticEatable;
 
 			gameobj.Scale = 0.4f;
 
@@ -135,7 +135,7 @@ public class CollisionSystem : MonoBehaviour
 
 							staticEatables.Remove(eatable);
 
-							if(eatable.objType == GameObjType.staticObj)
+							if(eatable.objType == GameObjType.staticEatable)
 							{
 								current.EarnRPM(1);
 
@@ -182,10 +182,10 @@ public class CollisionSystem : MonoBehaviour
 		int x = (int) position.x;
 		int y = (int) position.y;
 
-		int minX = Mathf.Clamp(x - size, 0, 49);
-		int maxX = Mathf.Clamp(x + size, 0, 49);
-		int minY = Mathf.Clamp(y - size, 0, 49);
-		int maxY = Mathf.Clamp(y + size, 0, 49);
+		int minX = Mathf.Clamp(x - size, 0, mapSize - 1);
+		int maxX = Mathf.Clamp(x + size, 0, mapSize - 1);
+		int minY = Mathf.Clamp(y - size, 0, mapSize - 1);
+		int maxY = Mathf.Clamp(y + size, 0, mapSize - 1);
 
 		for(int i= minX; i <= maxX; i++)
 		{

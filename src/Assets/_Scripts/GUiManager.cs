@@ -187,7 +187,7 @@ public class GUiManager : MonoBehaviour
 
     public string GetMissionMessageString(Mission mission)
     {
-        if(mission.type == MissionType.Kill)
+        if(mission.type == MissionType.KillCount)
         {
             return "Kill " + mission.value + " enemies" + '\n' +  "<color=#CA3F00FF> Kill Count: " + mission.value + "</color>";
         }
@@ -205,4 +205,9 @@ public class GUiManager : MonoBehaviour
         }
         return "You copmleted all missions!!!";
     }
+}
+
+public enum PackOpenType
+{
+    packForMission, packForTime
 }
