@@ -40,6 +40,8 @@ public static class Scene
         for (int i = 0; i < rarenesses.Length; i++)
             skins.Add(NewSkin(5 + i, i % 2 == 0 ? UnlockType.freePack : UnlockType.anyWay, rarenesses[i]));
         skins.Add(NewSkin(5 + rarenesses.Length, UnlockType.empty, RarenessPersentage.percent100));
+        var skinSprites = skins.Take(5).Select(s => s.sprite).ToList();
+        skins.Reverse();
         var missions = new List<Mission> { new Mission { type = MissionType.LifeTime, value = 10 }, new Mission { type = MissionType.RPM, value = 200 },
             new Mission { type = MissionType.SpinCount, value = 30 }, new Mission { type = MissionType.KillCount, value = 1 } };
 
@@ -173,7 +175,7 @@ public static class Scene
         skinController.skinImageOnMenu = skinImageOnMenu;
         skinController.skinShadowImageOnMenu = skinShadowImageOnMenu;
         var skinManager = new GameObject("SkinManager").AddComponent<SkinManager>();
-        skinManager.skins = skins.Take(5).Select(s => s.sprite).ToList();
+        skinManager.skins = skinSprites;
         skinManager.skinImage = skinImage;
         skinManager.skinShadowImage = skinShadowImage;
 
