@@ -57,8 +57,8 @@ public class PlayTests
         Game.Run(1f);
         Assert.InRange(Math.Abs(player.Position.x - x), 9.5f, 10.5f);
         Assert.True(player.rpm < 92f);
-        player.rpm = 27f;
-        Game.Run(0.5f);
+        player.rpm = 26.05f;
+        Engine.Frame();
         Assert.False(player.isSpeedPressed);
         Assert.Equal(1f, player.speedScale);
         Scene.Click("boost");
