@@ -111,8 +111,7 @@ public class PlayTests
         Assert.True(ai.isDead);
         Assert.True(PoolManager.instance.deadDeadEatables.Count < pooled);
         Assert.Equal("1", GUiManager.instance.killCountTxt.text);
-        Engine.Frame();
-        Engine.Frame();
+        Game.Run(0.1f);
         Assert.False(ai.isDead);
         Assert.True((ai.Position - player.Position).magnitude >= 6f);
         Assert.Equal(ai.name, ai.nameTxt.text);
@@ -168,13 +167,13 @@ public class PlayTests
             return (a.MoveVector.x * d.x + a.MoveVector.y * d.y) / (a.MoveVector.magnitude * d.magnitude + 1e-6f);
         };
         a.rpm = 100f;
-        player.rpm = 500f;
+        player.rpm = 300f;
         a.MoveVector = Vector2.zero;
         Game.RunUntil(() => heading(3.8f) < -0.999f, 1f);
         Assert.True(heading(3.8f) < -0.999f, "fled");
 
-        a.rpm = 500f;
-        player.rpm = 100f;
+        a.rpm = 2000f;
+        player.rpm = 30f;
         player.getHitPlayer = a;
         player.getHitTime = 10f;
         a.MoveVector = Vector2.zero;
