@@ -4,6 +4,7 @@ using System;
 using System.Globalization;
 using System.Linq;
 using System.Threading;
+using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -79,7 +80,33 @@ static class Program
     {
         foreach (var t in UnityEngine.Object.FindObjectsOfType<Text>())
             Console.WriteLine(t.gameObject.name + ": " + t.text.Trim().Replace("\n", " | "));
-        Console.WriteLine("camera: " + GameManager.instance.myCamera.transform.position);
+        var skinGrid = SkinController.instance.skinGridTransform;
+        foreach (var image in UnityEngine.Object.FindObjectsOfType<Image>())
+            if (image.sprite != null && image.sprite.name != "blank" && !Under(image.transform, skinGrid))
+                Console.WriteLine(image.gameObject.name + ": " + image.sprite.name);
+        var camera = GameManager.instance.myCamera;
+        foreach (var t in UnityEngine.Object.FindObjectsOfType<TextMeshPro>())
+            if (t.text != "" && InView(camera, t.transform.position))
+                Console.WriteLine(t.gameObject.name + ": " + t.text + " at " + (Vector2)t.transform.position);
+        foreach (var r in UnityEngine.Object.FindObjectsOfType<SpriteRenderer>())
+            if (r.sprite != null && InView(camera, r.transform.position))
+                Console.WriteLine(r.gameObject.name + ": " + r.sprite.name + " at " + (Vector2)r.transform.position);
+        Console.WriteLine("camera: " + camera.transform.position);
         Console.WriteLine("buttons: " + string.Join(", ", Scene.Pressable()));
+    }
+
+    static bool Under(Transform t, Transform ancestor)
+    {
+        for (; t != null; t = t.parent)
+            if (t == ancestor) return true;
+        return false;
+    }
+
+    /// <summary>Within orthographicSize above and below the camera and 16/9 of it to each side.</summary>
+    static bool InView(Camera camera, Vector3 position)
+    {
+        var offset = position - camera.transform.position;
+        float size = camera.orthographicSize;
+        return Math.Abs(offset.y) <= size && Math.Abs(offset.x) <= size * 16f / 9f;
     }
 }
