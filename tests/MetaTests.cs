@@ -160,6 +160,11 @@ public class MetaTests
         Assert.Equal("No Connection", Scene.freePack.infoText.text);
         Assert.True(Scene.Click("freepack"));
         Assert.False(GUiManager.instance.chestPopUp.activeSelf);
+        var gone = Scene.freePack;
+        Game.Load();
+        Game.RunUntil(() => Scene.freePack.infoText.text == "Open Pack");
+        Assert.Equal("Open Pack", Scene.freePack.infoText.text);
+        Assert.Equal("No Connection", gone.infoText.text);
     }
 
     [Fact]

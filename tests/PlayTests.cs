@@ -151,13 +151,19 @@ public class PlayTests
         var player = Game.Play(1);
         var a = GameManager.instance.allPlayers.First(p => !p.IsPlayer());
         player.Position = new Vector2(20f, 20f);
-        a.Position = new Vector2(70f, 70f);
-        a.MoveVector = Vector2.zero;
-        var mass = PoolManager.instance.SpawnDeadMass();
-        mass.Position = new Vector2(72.9f, 70.2f);
-        CollisionSystem.instance.map[70 * CollisionSystem.mapSize + 72].Add(mass);
-        Game.Run(3.5f);
-        Assert.Equal(new Vector2(-1200f, -1000f), mass.Position);
+        // a dead mass to the right, then one in the top row of the cells the AI looks at
+        foreach (var at in new[] { new Vector2(72.9f, 70.2f), new Vector2(70.5f, 73.1f) })
+        {
+            a.Position = new Vector2(70f, 70f);
+            a.MoveVector = Vector2.zero;
+            var mass = PoolManager.instance.SpawnDeadMass();
+            mass.Position = at;
+            CollisionSystem.instance.map[(int)at.y * CollisionSystem.mapSize + (int)at.x].Add(mass);
+            for (int i = 0; i < 200 && a.MoveVector == Vector2.zero; i++) Engine.Frame();
+            Assert.Equal(at - new Vector2(70f, 70f), a.MoveVector);
+            Game.Run(0.5f);
+            Assert.Equal(new Vector2(-1200f, -1000f), mass.Position);
+        }
 
         // the AI's heading against the way to the player: 1 straight at it, -1 straight away; kept within range
         Func<float, float> heading = range =>
@@ -181,6 +187,25 @@ public class PlayTests
         Assert.True(heading(4.8f) > 0.999f, "chased");
         Game.RunUntil(() => a.isSpeedPressed, 1.5f);
         Assert.True(a.isSpeedPressed, "boosted");
+
+        // four spinners in reach, the three equal ones listed first: the stronger, nearest one is among the closest
+        Game.Load();
+        Game.Play(4);
+        var all = GameManager.instance.allPlayers;
+        a = all[0];
+        a.MoveVector = new Vector2(0f, 1f);
+        Func<bool> fled = () =>
+        {
+            var around = new[] { new Vector2(50f, 50f), new Vector2(50f, 53.8f), new Vector2(46.2f, 50f), new Vector2(50f, 46.2f), new Vector2(53.2f, 50f) };
+            for (int i = 0; i < around.Length; i++)
+            {
+                all[i].Position = around[i];
+                all[i].rpm = i < 4 ? 100f : 300f;
+            }
+            return a.MoveVector.y == 0f && a.MoveVector.x < 0f;
+        };
+        Game.RunUntil(fled, 1f);
+        Assert.True(fled(), "fled the nearest of four");
     }
 
     [Fact]
@@ -198,6 +223,12 @@ public class PlayTests
         Assert.Equal("<color=#DE4D4EFF>Alice</color>", lines[0]);
         var scores = lines.Skip(1).Select(l => int.Parse(l.Split(' ').Last())).ToList();
         Assert.Equal(scores.OrderByDescending(s => s), scores);
+        // the player falls behind the AI, none of which is near enough to bump it
+        GameManager.instance.allPlayers.RemoveAll(p => !p.IsPlayer() && (p.Position - player.Position).magnitude < 15f);
+        player.rpm = 1f;
+        Game.Run(1.5f);
+        Assert.DoesNotContain("Alice", GameManager.instance.leaderboard.leaderList.text);
+        Assert.InRange(GameManager.instance.leaderboard.playerRank, 6, 31);
     }
 
     [Fact]

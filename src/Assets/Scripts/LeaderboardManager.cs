@@ -75,6 +75,7 @@ public class LeaderboardManager : MonoBehaviour
             }
 
             playerList.Sort();
+            playerRank = playerList.FindIndex(p => p.isPlayer) + 1;
 
             for (int i = 0; i < 5; i++)
             {

@@ -111,12 +111,15 @@ public class TimeManager : MonoBehaviour
     {
         /* create socket */
         client = new UdpClient();
-        connectionThread = new Thread(new ThreadStart(Connect));
+        // this connection's threads keep their own socket and action: a later connection replaces the fields
+        UdpClient udp = client;
+        Action<DateTime> action = timeAction;
+        connectionThread = new Thread(() => Connect(udp, action));
         connectionThread.IsBackground = true;
         connectionThread.Start();
     }
 
-    void Connect()
+    void Connect(UdpClient client, Action<DateTime> timeAction)
     {
         try
         {
@@ -126,7 +129,8 @@ public class TimeManager : MonoBehaviour
             /* connect socket to server */
             client.Connect(ep);
 
-            receiveThread = new Thread(new ThreadStart(ReceiveData));
+            Thread connectionThread = Thread.CurrentThread;
+            receiveThread = new Thread(() => ReceiveData(client, timeAction, connectionThread));
             receiveThread.IsBackground = true;
             receiveThread.Start();
 
@@ -144,8 +148,9 @@ public class TimeManager : MonoBehaviour
         }
     }
 
-    void ReceiveData()
+    void ReceiveData(UdpClient client, Action<DateTime> timeAction, Thread connectionThread)
     {
+        Thread receiveThread = Thread.CurrentThread;
         while (true)
         {
             try

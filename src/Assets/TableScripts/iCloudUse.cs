@@ -135,7 +135,7 @@ public class iCloudUse : BaseIOSFeaturePreview
     {
         iCloudManager.OnCloudInitAction -= OnCloundInitAction;
         iCloudManager.OnCloudDataReceivedAction -= OnCloudDataReceivedAction;
-        
+        iCloudManager.OnStoreDidChangeExternally -= HandleOnStoreDidChangeExternally;
     }
 
 

@@ -189,7 +189,7 @@ public class CollisionSystem : MonoBehaviour
 
 		for(int i= minX; i <= maxX; i++)
 		{
-			for(int j = minY; j < maxY; j++)
+			for(int j = minY; j <= maxY; j++)
 			{
 				nearbys.Add(map[j * mapSize + i]);
 			}

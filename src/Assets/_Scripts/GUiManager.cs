@@ -107,6 +107,7 @@ public class GUiManager : MonoBehaviour
             {
                 chestSubtitle.SetActive(false);
                 chestCompleteTxt.text = "Get your gift every 4 hours";
+                setNewMissiom = false;
             }
             else
             {

@@ -228,11 +228,14 @@ public class EnemyControl : Player
 					enemies.Add(pl);
 				else
 				{
+					// farthest first, so the one replaced is the farthest listed
+					enemies.Sort((a, b) => (b.Position - Position).magnitude.CompareTo((a.Position - Position).magnitude));
+
 					for(int j = 0; j < enemies.Count; j++)
 					{
 						float con2 = (enemies[j].Position - Position).magnitude;
 
-						if(enemies[j].PlayerID != pl.PlayerID && con2 < con)
+						if(enemies[j].PlayerID != pl.PlayerID && con2 > con)
 						{
 							enemies.RemoveAt(j);
 							enemies.Add(pl);

@@ -62,6 +62,11 @@ public class FreePackManager : MonoBehaviour
 		noConnection = true;
 	}
 
+	void OnDestroy ()
+	{
+		TimeManager.onTimeSet -= OnGetServerData;
+	}
+
 	void Update ()
 	{
 		if(noConnection)
