@@ -113,18 +113,18 @@ public class Player
             }
         }
 
-        var spawnCount = (int)((takenRpm) / 8f);
+        var spawnCount = (int)(takenRpm / 8f);
         if (spawnCount > rpm)
         {
             spawnCount = (int)(rpm / 8f);
         }
 
-        bool x = false;
+        bool killed = false;
         if (hitRpm >= rpm * 4)
         {
             getHitPlayer.EarnKill();
             isDead = true;
-            x = true;
+            killed = true;
         }
         else
         {
@@ -135,13 +135,13 @@ public class Player
             {
                 getHitPlayer.EarnKill();
                 isDead = true;
-                x = true;
+                killed = true;
             }
 
             if (score <= 0) score = 0;
         }
 
-        if (x)
+        if (killed)
         {
             CollisionSystem.instance.SpawnDeadMasses(spawnCount >= 30 ? 30 : spawnCount, Position, IsPlayer());
         }

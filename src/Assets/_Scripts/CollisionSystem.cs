@@ -79,12 +79,12 @@ public class CollisionSystem : MonoBehaviour
 				{
 					Vector2 collisionVelocity = new Vector2(dx, dy);
 				
-					int prmPlayerRpm = (int)current.rpm;
+					int currentRpm = (int)current.rpm;
 
 					int toRpm = (int)toOther.rpm;
 
 					current.GetHit((-1) * collisionVelocity, toOther, toRpm);
-					toOther.GetHit(collisionVelocity, current, prmPlayerRpm);
+					toOther.GetHit(collisionVelocity, current, currentRpm);
 				}
 			}
 		}
@@ -139,11 +139,11 @@ public class CollisionSystem : MonoBehaviour
 							{
 								current.EarnRPM(1);
 
-								Vector2 myPos = new Vector2(Random.Range(2, mapSize - 2), Random.Range(2, mapSize - 2));
+								Vector2 newPos = new Vector2(Random.Range(2, mapSize - 2), Random.Range(2, mapSize - 2));
 
-								eatable.Position = myPos;
+								eatable.Position = newPos;
 
-								map[((int)myPos.y) * mapSize + (int) myPos.x].Add(eatable);
+								map[((int)newPos.y) * mapSize + (int) newPos.x].Add(eatable);
 							}
 							else
 							{

@@ -104,7 +104,7 @@ public class EnemyControl : Player
 		}
 		else
 		{
-			float mEx = 100;
+			float maxRpmDif = 100;
 
 			for(int i = 0; i < closes.Count; i++)
 			{
@@ -112,9 +112,9 @@ public class EnemyControl : Player
 
 				float rpmDif = rpm - otherRPM;
 
-				if(rpmDif >= mEx)
+				if(rpmDif >= maxRpmDif)
 				{
-					mEx = rpmDif;
+					maxRpmDif = rpmDif;
 					attackingPlayer = closes[i];
 				}
 			}
@@ -220,9 +220,9 @@ public class EnemyControl : Player
 			if(pl.PlayerID == this.PlayerID)
 				continue;
 
-			float con = (pl.Position - Position).magnitude;
+			float distance = (pl.Position - Position).magnitude;
 
-			if(con <= dist)
+			if(distance <= dist)
 			{
 				if(enemies.Count < count)
 					enemies.Add(pl);
@@ -233,9 +233,9 @@ public class EnemyControl : Player
 
 					for(int j = 0; j < enemies.Count; j++)
 					{
-						float con2 = (enemies[j].Position - Position).magnitude;
+						float listedDistance = (enemies[j].Position - Position).magnitude;
 
-						if(enemies[j].PlayerID != pl.PlayerID && con2 > con)
+						if(enemies[j].PlayerID != pl.PlayerID && listedDistance > distance)
 						{
 							enemies.RemoveAt(j);
 							enemies.Add(pl);
