@@ -194,11 +194,11 @@ public class GameManager : MonoBehaviour
 
         for (int i = 0; i < allPlayers.Count; i++)
         {
-            Player deadEnemy = allPlayers[i];
+            Player player = allPlayers[i];
 
-            if (deadEnemy.isDead && deadEnemy.getHitTime <= 0)
+            if (player.isDead && player.getHitTime <= 0)
             {
-                if (deadEnemy.IsPlayer())
+                if (player.IsPlayer())
                 {
                     allPlayers.Remove(myPlayer);
                     i--;
@@ -206,7 +206,7 @@ public class GameManager : MonoBehaviour
                 }
                 else
                 {
-                    ReStartEnemy(deadEnemy);
+                    ReStartEnemy(player);
                 }
             }
         }

@@ -57,14 +57,14 @@ public class LeaderboardManager : MonoBehaviour
         if (updateTime <= 0f)
         {
             updateTime = 1f;
-            var l = GameManager.instance.allPlayers;
+            var players = GameManager.instance.allPlayers;
             sb.Remove(0, sb.Length);
 
-            for (int i = 0; i < l.Count; i++)
+            for (int i = 0; i < players.Count; i++)
             {
-                playerList[i].username = l[i].name;
-                playerList[i].score = l[i].score;
-                if (l[i].IsPlayer())
+                playerList[i].username = players[i].name;
+                playerList[i].score = players[i].score;
+                if (players[i].IsPlayer())
                 {
                     playerList[i].isPlayer = true;
                 }

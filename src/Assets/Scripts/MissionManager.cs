@@ -19,13 +19,13 @@ public class MissionManager : MonoBehaviour
 
     public Mission GetCurrentMission()
     {
-        var c = CurrentMissionIndex;
-        if (c >= missions.Count)
+        var index = CurrentMissionIndex;
+        if (index >= missions.Count)
         {
-            c = 0;
+            index = 0;
             CurrentMissionIndex = 0;
         }
-        return missions[c];
+        return missions[index];
     }
 
     public void SetMissionCompleted()

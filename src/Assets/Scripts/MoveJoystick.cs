@@ -17,18 +17,18 @@ public class MoveJoystick : MonoBehaviour, IPointerDownHandler, IDragHandler, IP
     }
     private void MyUpdate(PointerEventData data)
     {
-        Vector2 dif = data.position;
+        Vector2 inputVector = data.position;
         Vector2 center = buttonBack.position;
-        var v = (dif - center);
-        if (v.sqrMagnitude > 0)
+        var localPos = inputVector - center;
+        if (localPos.sqrMagnitude > 0)
         {
-            if (v.magnitude > movementRange)
+            if (localPos.magnitude > movementRange)
             {
-                dif = center + v.normalized * movementRange;
+                inputVector = center + localPos.normalized * movementRange;
             }
 
-            buttonKnob.position = dif;
-            direction = v.normalized;
+            buttonKnob.position = inputVector;
+            direction = localPos.normalized;
             angle = Mathf.Atan2(direction.y, direction.x) * Mathf.Rad2Deg;
         }
     }

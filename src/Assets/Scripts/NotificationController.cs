@@ -30,11 +30,11 @@ public class NotificationController : MonoBehaviour
         if (PlayerPrefs.HasKey("NotifIDs"))
         {
             string val = PlayerPrefs.GetString("NotifIDs", string.Empty);
-            var temp = val.Split(new char[] { '-' });
+            var ids = val.Split(new char[] { '-' });
 
-            for (int i = 0; i < temp.Length; i++)
+            for (int i = 0; i < ids.Length; i++)
             {
-                CallActivityFunction("cancelLocalNotification", temp[i]);
+                CallActivityFunction("cancelLocalNotification", ids[i]);
             }
 
             PlayerPrefs.DeleteKey("NotifIDs");
@@ -105,9 +105,9 @@ public class NotificationController : MonoBehaviour
 
     int GetNextNotificationID()
     {
-        int cni = PlayerPrefs.GetInt("currentNotificationID", 0);
-        PlayerPrefs.SetInt("currentNotificationID", ++cni);
-        return cni;
+        int id = PlayerPrefs.GetInt("currentNotificationID", 0);
+        PlayerPrefs.SetInt("currentNotificationID", ++id);
+        return id;
     }
 
     int GetCurrentNotificationID()
