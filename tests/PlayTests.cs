@@ -82,13 +82,13 @@ public class PlayTests
         Engine.Frame();
         Assert.Equal(101f, player.rpm, 1);
         Assert.NotEqual(at, dot.Position);
-        var pooled = PoolManager.instance.deadDeadEatables.Count;
+        var pooled = PoolManager.instance.deadEatables.Count;
         cs.SpawnDeadMasses(1, at);
         var mass = cs.staticEatables.Last();
         player.Position = mass.Position;
         Engine.Frame();
         Assert.Equal(107f, player.rpm, 1);
-        Assert.Equal(pooled, PoolManager.instance.deadDeadEatables.Count);
+        Assert.Equal(pooled, PoolManager.instance.deadEatables.Count);
         Assert.Equal(new Vector2(-1200f, -1000f), mass.Position);
     }
 
@@ -106,10 +106,10 @@ public class PlayTests
         ai.rpm = 100f;
         ai.getHitTime = player.getHitTime = 0f;
         ai.Position = player.Position;
-        var pooled = PoolManager.instance.deadDeadEatables.Count;
+        var pooled = PoolManager.instance.deadEatables.Count;
         Engine.Frame();
         Assert.True(ai.isDead);
-        Assert.True(PoolManager.instance.deadDeadEatables.Count < pooled);
+        Assert.True(PoolManager.instance.deadEatables.Count < pooled);
         Assert.Equal("1", GUiManager.instance.killCountTxt.text);
         Game.Run(0.1f);
         Assert.False(ai.isDead);
@@ -131,12 +131,12 @@ public class PlayTests
             victim.isDead = false;
             victim.getHitTime = 0f;
             victim.rpm = cases[i, 0];
-            int kills = hitter.killCount, pooled = PoolManager.instance.deadDeadEatables.Count;
+            int kills = hitter.killCount, pooled = PoolManager.instance.deadEatables.Count;
             victim.GetHit(new Vector2(1f, 0f), hitter, (int)cases[i, 1]);
             Assert.Equal(cases[i, 2] < 0, victim.isDead);
             Assert.Equal(kills + (victim.isDead ? 1 : 0), hitter.killCount);
             if (!victim.isDead) Assert.Equal(cases[i, 2], victim.rpm, 1);
-            Assert.Equal(pooled - (int)cases[i, 3], PoolManager.instance.deadDeadEatables.Count);
+            Assert.Equal(pooled - (int)cases[i, 3], PoolManager.instance.deadEatables.Count);
         }
         victim.isDead = false;
         victim.rpm = 100f;

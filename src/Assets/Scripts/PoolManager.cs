@@ -4,7 +4,7 @@ using UnityEngine;
 
 public class PoolManager : MonoBehaviour
 {
-    public Stack<GameObj> deadDeadEatables;
+    public Stack<GameObj> deadEatables;
     public GameObject deadEatablePrefab;
 
     public static PoolManager instance;
@@ -17,30 +17,29 @@ public class PoolManager : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
-        deadDeadEatables = new Stack<GameObj>(1000);
+        deadEatables = new Stack<GameObj>(1000);
 
         for (int i = 0; i < 1000; i++)
         {
             var go = Instantiate(deadEatablePrefab);
 
-            var r = new GameObj
+            var deadMass = new GameObj
             {
                 Transform = go.transform,
                 Position = new Vector2(-1200, -1000),
                 Scale = 0.4f
             };
-            r.Sprite.color = CollisionSystem.instance.staticEatableColors[Random.Range(0, CollisionSystem.instance.staticEatableColors.Count)];
-            r.objType = GameObjType.staticDeadObj;
-            deadDeadEatables.Push(r);
+            deadMass.Sprite.color = CollisionSystem.instance.staticEatableColors[Random.Range(0, CollisionSystem.instance.staticEatableColors.Count)];
+            deadMass.objType = GameObjType.staticDeadObj;
+            deadEatables.Push(deadMass);
         }
     }
 
     public GameObj SpawnDeadMass()
     {
-        if (deadDeadEatables.Count > 0)
+        if (deadEatables.Count > 0)
         {
-            var obj = deadDeadEatables.Pop();
-            return obj;
+            return deadEatables.Pop();
         }
 
         var go = Instantiate(deadEatablePrefab);
@@ -58,6 +57,6 @@ public class PoolManager : MonoBehaviour
     public void AddDeadMassesToPool(GameObj go)
     {
         go.Position = new Vector2(-1200, -1000);
-        deadDeadEatables.Push(go);
+        deadEatables.Push(go);
     }
 }
