@@ -112,8 +112,7 @@ public class GUiManager : MonoBehaviour
             else
             {
                 chestSubtitle.SetActive(true);
-                string missionTxt = GetMissionMessageString(GameManager.instance.lastMission);
-                chestCompleteTxt.text = missionTxt;
+                chestCompleteTxt.text = GetMissionMessageString(GameManager.instance.lastMission);
                 setNewMissiom = true;
             }
         }
@@ -141,21 +140,21 @@ public class GUiManager : MonoBehaviour
             spinnerInChest.gameObject.SetActive(true);
             chestRareFillImage.transform.parent.gameObject.SetActive(true);
             chestRareFillImage.fillAmount = SkinController.instance.lastOpenedSkin.rarenessFillImage.fillAmount;
-            int percentFloat = (100 / ((int) SkinController.instance.lastOpenedSkin.skin.rareness));
+            int percent = 100 / (int) SkinController.instance.lastOpenedSkin.skin.rareness;
             string rarenessTxt = string.Empty;
-            if(percentFloat < 5)
+            if(percent < 5)
             {
                 rarenessTxt = "You are so lucky. This is a very rare piece";
             }
-            else if(percentFloat <= 10)
+            else if(percent <= 10)
             {
                 rarenessTxt = "You should play a lottery. Such a rare piece";
             }
-            else if(percentFloat <= 20)
+            else if(percent <= 20)
             {
                 rarenessTxt = "What a chance, it is fantastic!!";
             }
-            else if(percentFloat <= 50)
+            else if(percent <= 50)
             {
                 rarenessTxt = "Ooh, what a good looking piece!!";
             }
@@ -194,7 +193,7 @@ public class GUiManager : MonoBehaviour
         }
         else if(mission.type == MissionType.LifeTime)
         {
-            return "Live for '" + (mission.value) + "' seconds" + '\n' +  "<color=#CA3F00FF> Life Time: " + mission.value + "</color>";
+            return "Live for '" + mission.value + "' seconds" + '\n' +  "<color=#CA3F00FF> Life Time: " + mission.value + "</color>";
         }
         else if(mission.type == MissionType.RPM)
         {
