@@ -57,7 +57,7 @@ public class Skin
 
 public class SkinController : MonoBehaviour {
 	public List<Skin> skins;
-	private List<Skin> shortedSkins;
+	private List<Skin> sortedSkins;
 	private List<SkinRarenessGroup> skinGroups;
 	public GameObject skinGridItemPrefab;
 	public List<SkinGridItem> skinGridItemList;
@@ -75,11 +75,11 @@ public class SkinController : MonoBehaviour {
 
 	// Use this for initialization
 	void Start () {
-		if ((float)Screen.width / (float)Screen.height < 1.55f) {
+		if ((float)Screen.width / Screen.height < 1.55f) {
 			skinGridColumn = 3;
 		}
 
-		shortedSkins = new List<Skin>();
+		sortedSkins = new List<Skin>();
 		skinGroups = new List<SkinRarenessGroup>();
 		skinGridItemList = new List<SkinGridItem>();
 		ReOrderSkins();
@@ -98,7 +98,7 @@ public class SkinController : MonoBehaviour {
 		{
 			if (tempSkins[i].unlockType == UnlockType.defaultOpen)
 			{
-				shortedSkins.Add(tempSkins[i]);
+				sortedSkins.Add(tempSkins[i]);
 				tempSkins.RemoveAt(i);
 				i--;
 			}
@@ -108,7 +108,7 @@ public class SkinController : MonoBehaviour {
 		{
 			if (tempSkins[i].unlockType == UnlockType.twitterLike)
 			{
-				shortedSkins.Add(tempSkins[i]);
+				sortedSkins.Add(tempSkins[i]);
 				tempSkins.RemoveAt(i);
 				i--;
 			}
@@ -118,7 +118,7 @@ public class SkinController : MonoBehaviour {
 		{
 			if (tempSkins[i].unlockType == UnlockType.youtubeLike)
 			{
-				shortedSkins.Add(tempSkins[i]);
+				sortedSkins.Add(tempSkins[i]);
 				tempSkins.RemoveAt(i);
 				i--;
 			}
@@ -128,7 +128,7 @@ public class SkinController : MonoBehaviour {
 		{
 			if (tempSkins[i].unlockType == UnlockType.faceLike)
 			{
-				shortedSkins.Add(tempSkins[i]);
+				sortedSkins.Add(tempSkins[i]);
 				tempSkins.RemoveAt(i);
 				i--;
 			}
@@ -149,7 +149,7 @@ public class SkinController : MonoBehaviour {
 							skinGroup.skinGroup.Add(tempSkins[j].skinId);
 						}
 						
-						shortedSkins.Add((tempSkins[j]));
+						sortedSkins.Add(tempSkins[j]);
 						tempSkins.RemoveAt(j);
 						j--;
 					}
@@ -162,7 +162,7 @@ public class SkinController : MonoBehaviour {
 		{
 			if(tempSkins[i].unlockType != UnlockType.empty)
 			{
-				shortedSkins.Add((tempSkins[i]));
+				sortedSkins.Add(tempSkins[i]);
 				tempSkins.RemoveAt(i);
 				i--;
 			}
@@ -173,12 +173,12 @@ public class SkinController : MonoBehaviour {
 	{
 		float col = 0;
 		skinGridTransform.sizeDelta = new Vector2(skinGridTransform.sizeDelta.x, -850);
-		for (int i = 0; i < shortedSkins.Count; ++i){
+		for (int i = 0; i < sortedSkins.Count; ++i){
 			GameObject skin = Instantiate(skinGridItemPrefab);
 			skin.transform.SetParent(skinGridTransform);
 			skin.transform.localScale = Vector2.one;
 			SkinGridItem item = skin.GetComponent<SkinGridItem>();
-			item.FillItem(shortedSkins[i]);
+			item.FillItem(sortedSkins[i]);
 			skinGridItemList.Add(item);
 			if (col == 0)
 			{
