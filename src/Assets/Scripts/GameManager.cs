@@ -364,7 +364,7 @@ public class GameManager : MonoBehaviour
         for (int i = 0; i < allPlayers.Count; i++)
         {
             var player = allPlayers[i];
-            player.headTransform.position = (Vector3)player.Position;
+            player.headTransform.position = player.Position;
             player.nameTxt.transform.position = player.headTransform.position + new Vector3(0, player.bodyScale / 2f + 0.5f, 0);
         }
     }

@@ -20,7 +20,7 @@ public class SkinGridItem : MonoBehaviour {
 		DisableAll();
 		int index = Array.IndexOf(Enum.GetValues(typeof(RarenessPersentage)), skin.rareness);
 		index = index + 1;
-		float rarenessFillAmount = (float)((1f / 18) * index);
+		float rarenessFillAmount = (1f / 18) * index;
 		rarenessFillAmount = rarenessFillAmount * 0.9f;
 		rarenessFillAmount = rarenessFillAmount + 0.1f;
 		rarenessFillImage.fillAmount = rarenessFillAmount;

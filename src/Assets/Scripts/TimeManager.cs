@@ -158,8 +158,8 @@ public class TimeManager : MonoBehaviour
                 IPEndPoint endPoint = new IPEndPoint(IPAddress.Any, 0);
                 byte[] buffer = client.Receive(ref endPoint);
 
-                ulong intPart = (ulong)BitConverter.ToUInt32(buffer, 40);
-                ulong fractPart = (ulong)BitConverter.ToUInt32(buffer, 44);
+                ulong intPart = BitConverter.ToUInt32(buffer, 40);
+                ulong fractPart = BitConverter.ToUInt32(buffer, 44);
 
                 intPart = SwapEndianness(intPart);
                 fractPart = SwapEndianness(fractPart);

@@ -35,7 +35,7 @@ public class iCloudUse : BaseIOSFeaturePreview
                 if(Items.unlockedSkinIds.Length > iData.stringValue.Length)
                 {
                     iCloudManager.Instance.setString(premiumSkins01Key, Items.unlockedSkinIds);
-                }else if(iData.stringValue.Substring(0, 3).ToString() == "_1_")
+                }else if(iData.stringValue.Substring(0, 3) == "_1_")
                 {
                     Items.unlockedSkinIds = iData.stringValue;
                     for (int i = 0; i < SkinController.instance.skinGridItemList.Count; i++)
@@ -111,7 +111,7 @@ public class iCloudUse : BaseIOSFeaturePreview
                 if (Items.unlockedSkinIds.Length > data.stringValue.Length)
                 {
                     iCloudManager.Instance.setString(premiumSkins01Key, Items.unlockedSkinIds);
-                }else if(data.stringValue.Substring(0, 3).ToString() == "_1_")
+                }else if(data.stringValue.Substring(0, 3) == "_1_")
                 {
                     Items.unlockedSkinIds = data.stringValue;
                     for (int i = 0; i < SkinController.instance.skinGridItemList.Count; i++)
