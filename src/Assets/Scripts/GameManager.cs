@@ -56,7 +56,7 @@ public class GameManager : MonoBehaviour
         var g = Instantiate(aiPrefab, pos, Quaternion.identity);
         myPlayer.headTransform = g.transform;
         myPlayer.spinnerTransform = g.transform.GetChild(0);
-        myPlayer.rpm = 100;
+        myPlayer.rpm = myPlayer.startRPM;
         myPlayer.Position = pos;
         myPlayer.sprite = myPlayer.spinnerTransform.GetComponent<SpriteRenderer>();
         myPlayer.sprite.sprite = selectedSkin.skin.sprite;
@@ -277,10 +277,7 @@ public class GameManager : MonoBehaviour
         deadEnemy.headTransform.position = new Vector3(-1000, 1000, 1000);
         deadEnemy.nameTxt.text = string.Empty;
         deadEnemy.Position = new Vector2(-1000, 1000);
-        Vector2 pos = GetUniquePosition();
-
-
-        deadEnemy.Position = pos;
+        deadEnemy.Position = GetUniquePosition();
         deadEnemy.sprite.sprite = SkinController.instance.GetRandomSkin();
         deadEnemy.name = names.getRandomName(false);
         deadEnemy.nameTxt.text = deadEnemy.name;
