@@ -1,5 +1,8 @@
 using System;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
 using System.Threading;
 using UnityEngine;
 using Xunit;
@@ -158,6 +161,8 @@ public class MetaTests
         Game.Load(true, "127.0.0.2");
         Game.RunUntil(() => false);
         Assert.Equal("No Connection", Scene.freePack.infoText.text);
+        Engine.Pause(true);
+        Assert.Equal(0, Game.Count("Come back for free pack!, 60,"));
         Assert.True(Scene.Click("freepack"));
         Assert.False(GUiManager.instance.chestPopUp.activeSelf);
         var gone = Scene.freePack;
@@ -165,6 +170,13 @@ public class MetaTests
         Game.RunUntil(() => Scene.freePack.infoText.text == "Open Pack");
         Assert.Equal("Open Pack", Scene.freePack.infoText.text);
         Assert.Equal("No Connection", gone.infoText.text);
+        using (new UdpClient(new IPEndPoint(IPAddress.Parse("127.0.0.3"), 123)))
+        {
+            Game.Load(true, "127.0.0.3");
+            var socket = (UdpClient)typeof(TimeManager).GetField("client", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(TimeManager.instance);
+            Game.RunUntil(() => socket.Client == null, 20f);
+            Assert.Null(socket.Client);
+        }
     }
 
     [Fact]
@@ -217,8 +229,6 @@ public class MetaTests
         Assert.False(asksAtGameOver(false));
         Assert.True(asksAtGameOver(true));
         Assert.True(Scene.Click("ratelater"));
-        Assert.False(asksAtGameOver(true));
-        PlayerPrefs.SetInt("isRate", 0);
         Assert.True(asksAtGameOver(true));
         Assert.True(Scene.Click("rateyes"));
         Assert.Equal(1, Game.Count("OpenURL: https://play.google.com/"));

@@ -74,20 +74,23 @@ public class PlayTests
         var player = Game.Play();
         var cs = CollisionSystem.instance;
         foreach (var cell in cs.map) cell.Clear();
-        var dot = cs.staticEatables.First(e => e.objType == GameObjType.staticEatable);
+        var dots = cs.staticEatables.Where(e => e.objType == GameObjType.staticEatable).Take(2).ToList();
+        var dot = dots[0];
         var at = dot.Position;
-        cs.map[(int)at.y * CollisionSystem.mapSize + (int)at.x].Add(dot);
+        dots[1].Position = at;
+        cs.map[(int)at.y * CollisionSystem.mapSize + (int)at.x].AddRange(dots);
         player.Position = at;
         player.rpm = 100f;
         Engine.Frame();
-        Assert.Equal(101f, player.rpm, 1);
+        Assert.Equal(102f, player.rpm, 1);
         Assert.NotEqual(at, dot.Position);
+        Assert.Equal(300, cs.staticEatables.Count(e => e.objType == GameObjType.staticEatable));
         var pooled = PoolManager.instance.deadEatables.Count;
         cs.SpawnDeadMasses(1, at);
         var mass = cs.staticEatables.Last();
         player.Position = mass.Position;
         Engine.Frame();
-        Assert.Equal(107f, player.rpm, 1);
+        Assert.Equal(108f, player.rpm, 1);
         Assert.Equal(pooled, PoolManager.instance.deadEatables.Count);
         Assert.Equal(new Vector2(-1200f, -1000f), mass.Position);
     }
@@ -235,6 +238,7 @@ public class PlayTests
     public void GameOverShowsStatsKeepsBestScoreThenMenuWithMissionAndAdsOnlyAfterDelays()
     {
         Game.Load();
+        var texts = UnityEngine.Object.FindObjectsOfType<TMPro.TextMeshPro>().Length;
         var player = Game.Play();
         player.rpm = 300f;
         Game.Run(1.2f);
@@ -262,6 +266,7 @@ public class PlayTests
         Game.Die();
         Game.Run(1.5f);
         Assert.Equal(1, Game.Count("interstitial"));
+        Assert.Equal(texts, UnityEngine.Object.FindObjectsOfType<TMPro.TextMeshPro>().Length);
         Game.Load(false);
         Assert.Equal(best, GUiManager.instance.higheScoreEndGameTxt.text);
     }

@@ -302,6 +302,7 @@ public class GameManager : MonoBehaviour
         gameState = GameState.GameOver;
         myPlayer.headTransform.position = new Vector3(-1000, 1000, 1000);
         myPlayer.nameTxt.text = string.Empty;
+        Destroy(myPlayer.headTransform.gameObject);
         int playerMaxScore = (int)myPlayer.maxRPM;
         if (Items.bestScore < myPlayer.maxRPM)
         {

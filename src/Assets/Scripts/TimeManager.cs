@@ -145,6 +145,7 @@ public class TimeManager : MonoBehaviour
         catch (Exception err)
         {
             Debug.Log("error: " + err);
+            client.Close();
         }
     }
 
@@ -156,6 +157,11 @@ public class TimeManager : MonoBehaviour
             try
             {
                 IPEndPoint endPoint = new IPEndPoint(IPAddress.Any, 0);
+                // a lost answer ends the wait after 5 s
+                if (!client.Client.Poll(5000000, SelectMode.SelectRead))
+                {
+                    throw new SocketException((int)SocketError.TimedOut);
+                }
                 byte[] buffer = client.Receive(ref endPoint);
 
                 ulong intPart = BitConverter.ToUInt32(buffer, 40);
@@ -195,6 +201,8 @@ public class TimeManager : MonoBehaviour
             catch (Exception err)
             {
                 Debug.Log(err.ToString());
+                client.Close();
+                break;
             }
         }
     }

@@ -113,7 +113,7 @@ public class CollisionSystem : MonoBehaviour
 				{
 					List<GameObj> eatables = map[y * mapSize + x];
 
-					for(int j = 0; j < eatables.Count; j++)
+					for(int j = eatables.Count - 1; j >= 0; j--)
 					{
 						GameObj eatable = eatables[j];
 
@@ -144,6 +144,8 @@ public class CollisionSystem : MonoBehaviour
 								eatable.Position = newPos;
 
 								map[((int)newPos.y) * mapSize + (int) newPos.x].Add(eatable);
+
+								staticEatables.Add(eatable);
 							}
 							else
 							{

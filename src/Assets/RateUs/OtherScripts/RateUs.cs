@@ -66,7 +66,6 @@ public class RateUs : MonoBehaviour {
 		{
 			case -1: // Later pressed
 				{
-					PlayerPrefs.SetInt("isRate", 1);
 					break;
 				}
 			case 0: // No Pressed

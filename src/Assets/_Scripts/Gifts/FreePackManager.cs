@@ -156,7 +156,7 @@ public class FreePackManager : MonoBehaviour
 
 		if(pauseStatus == true) // game go background
 		{
-			if(canOpenPack == false)
+			if(canOpenPack == false && noConnection == false)
 			{
 				NotificationManager.instance.SetNotification("Come back for free pack!", (int) remainingSecond / 60 + 1);
 			}
